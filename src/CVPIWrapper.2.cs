@@ -8,7 +8,7 @@ namespace RalroNix
     /// <summary>
     /// A C# wrapper around the shared unmanaged code that allows for retrieving registry values
     /// </summary>
-    public class CVPIWrapper
+    public partial class CVPIWrapper
     {
         /// <summary>
         /// Entry points in the shared native library. Every string is marshalled as a single-byte
@@ -36,16 +36,13 @@ namespace RalroNix
             public static extern bool VSPlatformInfoGetJobResultsDirectory([MarshalAs(UnmanagedType.LPStr)] StringBuilder fieldValue, int len);
         }
 
-        public const string CVPI_VIRTUALSERVER = "VirtualServer";
-        public const string CVPI_BASE = "Base";
-        public const string CVPI_IDATAAGENT = "iDataAgent";
-
         public CVPIWrapper()
         {
         }
 
         public string MakeSubSection(string section, string subSection)
         {
+            // MakeSubSection("VirtualServer", "iCommVS") gives "VirtualServer\iCommVS".
             return section + "\\" + subSection;
         }
 
@@ -72,7 +69,14 @@ namespace RalroNix
             {
                 // The bool result is ignored. A lookup that fails is only noticed by the buffer
                 // still holding its starting text.
-                CVPIWrapperLinux.VSPlatformInfoGetString(section, key, sbValue, length);
+                if (EvDebugWrapperNative.IsLinux())
+                {
+                    CVPIWrapperLinux.VSPlatformInfoGetString(section, key, sbValue, length);
+                }
+                else
+                {
+                    CVPIWrapperWindows.VSPlatformInfoGetString(section, key, sbValue, length);
+                }
             }
             catch (Exception e)
             {
@@ -149,8 +153,16 @@ namespace RalroNix
             uint uintValue = (uint)value;
             try
             {
-                CVPIWrapperLinux.VSPlatformInfoGetNumber(section, key, ref uintValue);
-                // Stored values above int.MaxValue come back negative after this cast.
+                if (EvDebugWrapperNative.IsLinux())
+                {
+                    CVPIWrapperLinux.VSPlatformInfoGetNumber(section, key, ref uintValue);
+                }
+                else
+                {
+                    CVPIWrapperWindows.VSPlatformInfoGetNumber(section, key, ref uintValue);
+                }
+                // Assigned only if the native call does not throw. Stored values above
+                // int.MaxValue come back negative after this cast.
                 value = (int)uintValue;
             }
             catch (Exception e)
@@ -159,6 +171,7 @@ namespace RalroNix
             }
         }
 
+        //Gets a number (unsigned int) from the registry in a generic way. Hiding the parameterization of where it's located (have to tell it section name).
         public void getRegistryValue(string key, ref int value, int min = int.MinValue, int max = int.MaxValue)
         {
             getRegistryValueFromSection(CVPI_VIRTUALSERVER, key, ref value);
@@ -191,7 +204,14 @@ namespace RalroNix
             {
                 // The native side writes straight into value. If it does nothing, the caller's
                 // value stays as the default.
-                CVPIWrapperLinux.VSPlatformInfoGetBoolean(section, key, ref value);
+                if (EvDebugWrapperNative.IsLinux())
+                {
+                    CVPIWrapperLinux.VSPlatformInfoGetBoolean(section, key, ref value);
+                }
+                else
+                {
+                    CVPIWrapperWindows.VSPlatformInfoGetBoolean(section, key, ref value);
+                }
             }
             catch (Exception e)
             {
@@ -222,7 +242,14 @@ namespace RalroNix
             int length = value.Length;
             try
             {
-                CVPIWrapperLinux.VSPlatformInfoSetString(section, key, value, length);
+                if (EvDebugWrapperNative.IsLinux())
+                {
+                    CVPIWrapperLinux.VSPlatformInfoSetString(section, key, value, length);
+                }
+                else
+                {
+                    CVPIWrapperWindows.VSPlatformInfoSetString(section, key, value, length);
+                }
             }
             catch (Exception e)
             {
@@ -238,7 +265,14 @@ namespace RalroNix
             System.Text.StringBuilder sbValue = new System.Text.StringBuilder(length);
             try
             {
-                CVPIWrapperLinux.VSPlatformInfoGetJobResultsDirectory(sbValue, length);
+                if (EvDebugWrapperNative.IsLinux())
+                {
+                    CVPIWrapperLinux.VSPlatformInfoGetJobResultsDirectory(sbValue, length);
+                }
+                else
+                {
+                    CVPIWrapperWindows.VSPlatformInfoGetJobResultsDirectory(sbValue, length);
+                }
             }
             catch (Exception e)
             {

@@ -6,7 +6,7 @@ namespace RalroNix
     /// <summary>
     /// A C# wrapper around the shared unmanaged code that allows for checking the job status
     /// </summary>
-    public class CVVSVMInfoCallback
+    public partial class CVVSVMInfoCallback
     {
         /// <summary>
         /// This is an opaque handle from native code. It is passed back unchanged on every
@@ -15,8 +15,11 @@ namespace RalroNix
         readonly UInt64 m_infoHandle;
         public UInt64 InfoHandle => m_infoHandle;
 
-        [DllImport("libvminfo.so", EntryPoint = "CheckIsJobCancelledByHandle")]
-        static extern bool CheckIsJobCancelledByHandle(UInt64 infoHandle);
+        class CVVSVMInfoCallbackLinux
+        {
+            [DllImport("libvminfo.so", EntryPoint = "CheckIsJobCancelledByHandle")]
+            public static extern bool CheckIsJobCancelledByHandle(UInt64 infoHandle);
+        }
 
         public CVVSVMInfoCallback(UInt64 infoHandle)
         {
@@ -27,7 +30,11 @@ namespace RalroNix
         {
             // Each call goes to native code, so nothing is cached. The result reflects the job's
             // state at the time of the call.
-            return CheckIsJobCancelledByHandle(m_infoHandle);
+            if (EvDebugWrapperNative.IsLinux())
+            {
+                return CVVSVMInfoCallbackLinux.CheckIsJobCancelledByHandle(m_infoHandle);
+            }
+            return CVVSVMInfoCallbackWindows.CheckIsJobCancelledByHandle(m_infoHandle);
         }
     }
 }

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using CvManagedLogger;
-
 namespace RalroNix
 {
     public interface ICVPIWrapper

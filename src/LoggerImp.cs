@@ -161,29 +161,18 @@ namespace RalroNix
     }
 
     /// <summary>
+    /// A C# wrapper around the shared unmanaged code
+    /// 
+    /// This class provides methods to log messages at varying levels.
     /// Forwards to libvslib.so on the platforms IsLinux accepts and to vslib.dll otherwise, chosen
     /// on every call. No method throws; failures are printed to the console. The static flags apply
     /// to every instance.
     /// </summary>
     public class EvDebugWrapperNative : EvDebugWrapper
     {
-        
         /// <summary>
-        /// Process-wide: turns on console echo for all native logger instances.
+        /// These flags are static, so they apply to every instance in the process.
         /// </summary>
-        public static void InitForTester(bool outputToConsole)
-        {
-            c_outputToConsole = outputToConsole;
-        }
-
-        public static bool IsLinux()
-        {
-            int p = (int)Environment.OSVersion.Platform;
-            // 4 and 6 are PlatformID.Unix and PlatformID.MacOSX, and 128 is the value older Mono
-            // runtimes report for Unix. All three use libvslib.so.
-            return (p == 4) || (p == 6) || (p == 128);
-        }
-
         static bool c_outputToConsole = false;
         /// <summary>
         /// Nothing in this class changes it, so native calls are always made. If it were false, the
@@ -191,148 +180,204 @@ namespace RalroNix
         /// </summary>
         static bool c_useVSDebug = true;
 
-        class EvDebugWrapperLinux
+        /// <summary>
+        /// Set to true if logged messages should also be written to the console.
+        /// Process-wide: turns on console echo for all native logger instances.
+        /// </summary>
+        /// <param name="outputToConsole">
+        /// True to also write messages to the console; otherwise false.
+        /// </param>
+        public static void InitForTester(bool outputToConsole)
+        {
+            c_outputToConsole = outputToConsole;
+        }
+
+        private class EvDebugWrapperLinux
         {
             [DllImport("libvslib.so", EntryPoint = "VSDebugInit")]
-            public static extern void VSDebugInit( [MarshalAs(UnmanagedType.LPStr)]string instance, [MarshalAs(UnmanagedType.LPStr)]string appName, UInt64 jobId );
+            public static extern void VSDebugInit([MarshalAs(UnmanagedType.LPStr)] string instance, [MarshalAs(UnmanagedType.LPStr)] string appName, ulong jobId);
+
             [DllImport("libvslib.so", EntryPoint = "VSDebugLog")]
-            public static extern void VSDebugLog( [MarshalAs(UnmanagedType.LPStr)]string function, [MarshalAs(UnmanagedType.LPStr)]string message );
+            public static extern void VSDebugLog([MarshalAs(UnmanagedType.LPStr)] string function, [MarshalAs(UnmanagedType.LPStr)] string message);
+
             [DllImport("libvslib.so", EntryPoint = "VSDebugLogLvl")]
-            public static extern void VSDebugLogLvl([MarshalAs(UnmanagedType.LPStr)]string function, int level, [MarshalAs(UnmanagedType.LPStr)]string message);
+            public static extern void VSDebugLogLvl([MarshalAs(UnmanagedType.LPStr)] string function, int level, [MarshalAs(UnmanagedType.LPStr)] string message);
+
             [DllImport("libvslib.so", EntryPoint = "VSDebugGetFocus")]
-            public static extern void VSDebugGetFocus( [MarshalAs(UnmanagedType.LPStr)]StringBuilder focus, int len );
+            public static extern void VSDebugGetFocus([MarshalAs(UnmanagedType.LPStr)] StringBuilder focus, int len);
+
             [DllImport("libvslib.so", EntryPoint = "VSDebugGetAppName")]
-            public static extern void VSDebugGetAppName([MarshalAs(UnmanagedType.LPStr)]StringBuilder appName, int len);
+            public static extern void VSDebugGetAppName([MarshalAs(UnmanagedType.LPStr)] StringBuilder appName, int len);
+
             [DllImport("libvslib.so", EntryPoint = "VSDebugGetJobId")]
-            public static extern void VSDebugGetJobId(out UInt64 jobid);
+            public static extern void VSDebugGetJobId(out ulong jobid);
         }
 
-        class EvDebugWrapperWindows
+        private class EvDebugWrapperWindows
         {
             [DllImport("vslib.dll", EntryPoint = "VSDebugInit")]
-            public static extern void VSDebugInit( [MarshalAs(UnmanagedType.LPStr)]string instance, [MarshalAs(UnmanagedType.LPStr)]string appName, UInt64 jobId );
+            public static extern void VSDebugInit([MarshalAs(UnmanagedType.LPStr)] string instance, [MarshalAs(UnmanagedType.LPStr)] string appName, ulong jobId);
+
             [DllImport("vslib.dll", EntryPoint = "VSDebugLog")]
-            public static extern void VSDebugLog( [MarshalAs(UnmanagedType.LPStr)]string function, [MarshalAs(UnmanagedType.LPStr)]string message );
+            public static extern void VSDebugLog([MarshalAs(UnmanagedType.LPStr)] string function, [MarshalAs(UnmanagedType.LPStr)] string message);
+
             [DllImport("vslib.dll", EntryPoint = "VSDebugLogLvl")]
-            public static extern void VSDebugLogLvl([MarshalAs(UnmanagedType.LPStr)]string function, int level, [MarshalAs(UnmanagedType.LPStr)]string message);
+            public static extern void VSDebugLogLvl([MarshalAs(UnmanagedType.LPStr)] string function, int level, [MarshalAs(UnmanagedType.LPStr)] string message);
+
             [DllImport("vslib.dll", EntryPoint = "VSDebugGetFocus")]
-            public static extern void VSDebugGetFocus( [MarshalAs(UnmanagedType.LPStr)]StringBuilder focus, int len );
+            public static extern void VSDebugGetFocus([MarshalAs(UnmanagedType.LPStr)] StringBuilder focus, int len);
+
             [DllImport("vslib.dll", EntryPoint = "VSDebugGetAppName")]
-            public static extern void VSDebugGetAppName([MarshalAs(UnmanagedType.LPStr)]StringBuilder appName, int len);
+            public static extern void VSDebugGetAppName([MarshalAs(UnmanagedType.LPStr)] StringBuilder appName, int len);
+
             [DllImport("vslib.dll", EntryPoint = "VSDebugGetJobId")]
-            public static extern void VSDebugGetJobId(out UInt64 jobid);
+            public static extern void VSDebugGetJobId(out ulong jobid);
+        }
+
+        public static bool IsLinux()
+        {
+            int p = (int)Environment.OSVersion.Platform;
+            // 4 and 6 are PlatformID.Unix and PlatformID.MacOSX, and 128 is the value older Mono
+            // runtimes report for Unix. All three use libvslib.so.
+            // Using numbers lets the check compile against frameworks whose enum lacks some of
+            // these names.
+            return (p == 4) || (p == 6) || (p == 128);
         }
 
         /// <summary>
+        /// Initializes the native debug log
         /// Each construction calls VSDebugInit again with these values; a failure is only printed.
         /// </summary>
-        public EvDebugWrapperNative( string virtualMachine, string applicationName, ulong jobId )
+        /// <param name="virtualMachine">The instance to log for</param>
+        /// <param name="applicationName">The application name</param>
+        /// <param name="jobId">The job id</param>
+        public EvDebugWrapperNative(string virtualMachine, string applicationName, ulong jobId)
         {
+            // Native init failures are written to the console only. The object is still created,
+            // and later calls still go to the native library.
             try
             {
-                if( c_useVSDebug )
+                if (c_useVSDebug)
                 {
-                    if( IsLinux() )
+                    if (IsLinux())
                     {
-                        EvDebugWrapperLinux.VSDebugInit( virtualMachine, applicationName, jobId );
+                        EvDebugWrapperLinux.VSDebugInit(virtualMachine, applicationName, jobId);
                     }
                     else
                     {
-                        EvDebugWrapperWindows.VSDebugInit( virtualMachine, applicationName, jobId );
+                        EvDebugWrapperWindows.VSDebugInit(virtualMachine, applicationName, jobId);
                     }
                 }
             }
-            catch( Exception e )
+            catch (Exception e)
             {
-                System.Console.WriteLine("Exception - {0}", e.ToString());
+                Console.WriteLine("Exception - {0}", e.ToString());
             }
         }
 
+        /// <summary>
+        /// Gets the Job Id for the current process.
+        /// </summary>
+        /// <returns>The current process Job Id.</returns>
         public ulong GetJobId()
         {
-            // Stays 0 if the native call fails.
-            ulong job_id = 0;
+            // Stays 0 if the native call is skipped or throws.
+            ulong jobId = 0;
             try
             {
-                if( c_useVSDebug )
+                if (c_useVSDebug)
                 {
-                    if( IsLinux() )
+                    if (IsLinux())
                     {
-                        EvDebugWrapperLinux.VSDebugGetJobId( out job_id );
+                        EvDebugWrapperLinux.VSDebugGetJobId(out jobId);
                     }
                     else
                     {
-                        EvDebugWrapperWindows.VSDebugGetJobId( out job_id );
+                        EvDebugWrapperWindows.VSDebugGetJobId(out jobId);
                     }
                 }
             }
-            catch( Exception e )
+            catch (Exception e)
             {
-                System.Console.WriteLine("Exception - {0}", e.ToString());
+                Console.WriteLine("Exception - {0}", e.ToString());
             }
-            return job_id;
+            return jobId;
         }
 
+        /// <summary>
+        /// Gets the SubStore for the current calling thread
+        /// </summary>
+        /// <returns>The current SubStore</returns>
         public string GetFocus()
         {
-            int len = 1024;
-            // Up to 1024 characters; empty on failure.
-            StringBuilder result = new StringBuilder(len);
+            // The focus string is limited to 1024 characters; empty on failure.
+            int focusLength = 1024;
+            System.Text.StringBuilder sbFocus = new System.Text.StringBuilder(focusLength);
             try
             {
-                if( c_useVSDebug )
+                if (c_useVSDebug)
                 {
-                    if( IsLinux() )
+                    if (IsLinux())
                     {
-                        EvDebugWrapperLinux.VSDebugGetFocus( result, len );
+                        EvDebugWrapperLinux.VSDebugGetFocus(sbFocus, focusLength);
                     }
                     else
                     {
-                        EvDebugWrapperWindows.VSDebugGetFocus( result, len );
+                        EvDebugWrapperWindows.VSDebugGetFocus(sbFocus, focusLength);
                     }
                 }
             }
-            catch( Exception e )
+            catch (Exception e)
             {
-                System.Console.WriteLine("Exception - {0}", e.ToString());
+                Console.WriteLine("Exception - {0}", e.ToString());
             }
-            return result.ToString();
+            return sbFocus.ToString();
         }
 
+        /// <summary>
+        /// Gets the application name
+        /// </summary>
+        /// <returns>The application name</returns>
         public string GetAppName()
         {
-            int len = 1024;
-            StringBuilder result = new StringBuilder(len);
+            int nameLength = 1024;
+            System.Text.StringBuilder sbAppName = new System.Text.StringBuilder(nameLength);
             try
             {
-                if( c_useVSDebug )
+                if (c_useVSDebug)
                 {
-                    if( IsLinux() )
+                    if (IsLinux())
                     {
-                        EvDebugWrapperLinux.VSDebugGetAppName( result, len );
+                        EvDebugWrapperLinux.VSDebugGetAppName(sbAppName, nameLength);
                     }
                     else
                     {
-                        EvDebugWrapperWindows.VSDebugGetAppName( result, len );
+                        EvDebugWrapperWindows.VSDebugGetAppName(sbAppName, nameLength);
                     }
                 }
             }
-            catch( Exception e )
+            catch (Exception e)
             {
-                System.Console.WriteLine("Exception - {0}", e.ToString());
+                Console.WriteLine("Exception - {0}", e.ToString());
             }
-            return result.ToString();
+            return sbAppName.ToString();
         }
 
         /// <summary>
+        /// Sets the debug log files parameters
         /// Does nothing for the native logger.
         /// </summary>
-        public void SetLogParameters( int maxLogFiles, int maxLogFilesDefault, int logFileSize, int logFileSizeDefault)
+        /// <param name="maxLogFiles">Maximum number of log files</param>
+        /// <param name="maxLogFilesDefault">Maximum number of log files if maxFiles is 0</param>
+        /// <param name="logFileSize">File size of each log file</param>
+        /// <param name="logFileSizeDefault">Default file size of each log file if logFileSize is 0</param>
+        public void SetLogParameters(int maxLogFiles, int maxLogFilesDefault, int logFileSize, int logFileSizeDefault)
         {
-
         }
 
         /// <summary>
+        /// A bad format string or too few arguments makes string.Format throw. This catch turns
+        /// that into a readable log line instead of losing the message.
         /// Formatting errors never propagate. For "{0}" with no arguments, the exception message
         /// and the raw format are logged instead.
         /// </summary>
@@ -340,24 +385,33 @@ namespace RalroNix
         {
             try
             {
-                return String.Format(format, argList);
+                return string.Format(format, argList);
             }
             catch (Exception e)
             {
-                return String.Format("Exception formatting message - {0} \"{1}\"", e.Message, format);
+                // The raw format string is kept in the output so the faulty call site can be
+                // found.
+                return string.Format("Exception formatting message - {0} \"{1}\"", e.Message, format);
             }
         }
 
+        /// <summary>
+        /// Sends a message to the debugger and if the log level of the message is 
+        /// less than or equal to the level specified at install time then the message is logged.
+        /// </summary>
+        /// <param name="function">The function/subroutine/method the message is being sent. This can optionally be used as part of the prefix in the log message</param>
+        /// <param name="format">Formatting of the message. This text gets added as the log message</param>
+        /// <param name="argList">The parameters to use as the arguments for the formatting</param>
         public void Debug(string function, string format, params object[] argList)
         {
             try
             {
-                string message = this.FormatMessage(format, argList);
-
-                // Sent without a level; the console echo is independent of native logging.
+                // The message is formatted before anything is written, so the native log and the
+                // console get the same text. It is sent without a level.
+                string message = FormatMessage(format, argList);
                 if (c_useVSDebug)
                 {
-                    if (EvDebugWrapperNative.IsLinux())
+                    if (IsLinux())
                     {
                         EvDebugWrapperLinux.VSDebugLog(function, message);
                     }
@@ -367,6 +421,8 @@ namespace RalroNix
                     }
                 }
 
+                // Console echo is separate from the native log and happens even when the native
+                // call is skipped.
                 if (c_outputToConsole)
                 {
                     Console.WriteLine(message);
@@ -374,19 +430,26 @@ namespace RalroNix
             }
             catch (Exception e)
             {
-                System.Console.WriteLine("Exception - {0}", e.ToString());
+                // Logging never throws to the caller. Failures only appear on the console.
+                Console.WriteLine("Exception - {0}", e.ToString());
             }
         }
 
+        /// <summary>
+        /// Sends a message to the debugger
+        /// </summary>
+        /// <param name="function">The function/subroutine/method the message is being sent. This can optionally be used as part of the prefix in the log message</param>
+        /// <param name="level">The log level of the message being logged. This value decides if the message gets logged or not.</param>
+        /// <param name="format">Formatting of the message. This text gets added as the log message</param>
+        /// <param name="argList">The parameters to use as the arguments for the formatting</param>
         public void DebugLvl(string function, int level, string format, params object[] argList)
         {
             try
             {
-                string message = this.FormatMessage(format, argList);
-
+                string message = FormatMessage(format, argList);
                 if (c_useVSDebug)
                 {
-                    if (EvDebugWrapperNative.IsLinux())
+                    if (IsLinux())
                     {
                         EvDebugWrapperLinux.VSDebugLogLvl(function, level, message);
                     }
@@ -395,7 +458,6 @@ namespace RalroNix
                         EvDebugWrapperWindows.VSDebugLogLvl(function, level, message);
                     }
                 }
-
                 if (c_outputToConsole)
                 {
                     Console.WriteLine(message);
@@ -403,29 +465,57 @@ namespace RalroNix
             }
             catch (Exception e)
             {
-                System.Console.WriteLine("Exception - {0}", e.ToString());
+                Console.WriteLine("Exception - {0}", e.ToString());
             }
         }
 
         //compatibility with wrapperlib Managed interface Logger
+        /// <summary>
+        /// Sends a message to the debugger and if the log level of the message is 
+        /// less than or equal to the level specified at install time then the message is logged
+        /// An empty function name is sent.
+        /// </summary>
+        /// <param name="format">Formatting of the message. This text gets added as the log message</param>
+        /// <param name="argList">The parameters to use as the arguments for the formatting</param>
         public void debug(string format, params object[] argList)
         {
-            this.Debug("", format, argList);
+            Debug("", format, argList);
         }
+
+        /// <summary>
+        /// Sends a message to the debugger
+        /// An empty function name is sent.
+        /// </summary>
+        /// <param name="level">The log level of the message being logged. This value decides if the message gets logged or not.</param>
+        /// <param name="format">Formatting of the message. This text gets added as the log message</param>
+        /// <param name="argList">The parameters to use as the arguments for the formatting</param>
         public void debugLvl(int level, string format, params object[] argList)
         {
-            this.DebugLvl("", level, format, argList);
+            DebugLvl("", level, format, argList);
         }
+
         /// <summary>
+        /// Sends an error message to the debugger
         /// Logs at LOG_ERROR (-1).
         /// </summary>
+        /// <param name="function">The function/subroutine/method the message is being sent. This can optionally be used as part of the prefix in the log message</param>
+        /// <param name="format">Formatting of the message. This text gets added as the log message</param>
+        /// <param name="argList">The parameters to use as the arguments for the formatting</param>
         public void Error(string function, string format, params object[] argList)
         {
-            this.DebugLvl(function, LogLevel.LOG_ERROR, format, argList);
+            // Errors go out at level -1, which is below every other level.
+            DebugLvl(function, LogLevel.LOG_ERROR, format, argList);
         }
+
+        /// <summary>
+        /// Sends an error message to the debugger
+        /// An empty function name is sent.
+        /// </summary>
+        /// <param name="format">Formatting of the message. This text gets added as the log message</param>
+        /// <param name="argList">The parameters to use as the arguments for the formatting</param>
         public void error(string format, params object[] argList)
         {
-            this.DebugLvl("", LogLevel.LOG_ERROR, format, argList);
+            DebugLvl("", LogLevel.LOG_ERROR, format, argList);
         }
     }
 }
