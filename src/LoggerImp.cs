@@ -140,7 +140,7 @@ namespace RalroNix
         }
         public void debugLvl(int DebugLvl, ulong JobId, string umessage, params object[] argList)
         {
-            _logger.Log(DebugLvl, umessage, argList);
+            _logger.LogFunction(DebugLvl, "", JobId, umessage, argList);
         }
 
         public void Error(string function, string umessage, params object[] argList)
@@ -149,7 +149,7 @@ namespace RalroNix
         }
         public void error(string umessage, params object[] argList)
         {
-            _logger.Log(umessage, argList);
+            _logger.Log(LogLevel.LOG_ERROR, umessage, argList);
         }
 
 

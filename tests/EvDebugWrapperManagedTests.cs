@@ -18,17 +18,20 @@ namespace RalroNix.Tests
             logger.DebugLvl("Backup", LogLevel.LOG_DEBUG, "level {0}", 2);
             logger.DebugLvl("Backup", LogLevel.LOG_TRACE, "too detailed");
             logger.Error("Backup", "error {0}", 3);
+            logger.error("plain error");
+            logger.debugLvl(LogLevel.LOG_DEBUG, 7UL, "other job");
 
             Assert.Equal("vm1", logger.GetFocus());
             Assert.Equal(appName, logger.GetAppName());
             Assert.Equal(42UL, logger.GetJobId());
             string[] lines = File.ReadAllLines(path);
             File.Delete(path);
-            Assert.Equal(3, lines.Length);
-            Assert.All(lines, line => Assert.Contains(" 42 vm1 Backup ", line));
-            Assert.EndsWith("debug 1", lines[0]);
-            Assert.EndsWith("level 2", lines[1]);
-            Assert.EndsWith("error 3", lines[2]);
+            Assert.Equal(5, lines.Length);
+            Assert.EndsWith(" 1 42 vm1 Backup debug 1", lines[0]);
+            Assert.EndsWith(" 1 42 vm1 Backup level 2", lines[1]);
+            Assert.EndsWith(" -1 42 vm1 Backup error 3", lines[2]);
+            Assert.EndsWith(" -1 42 vm1  plain error", lines[3]);
+            Assert.EndsWith(" 1 7 vm1  other job", lines[4]);
         }
 
         [Fact]
