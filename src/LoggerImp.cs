@@ -32,7 +32,7 @@ namespace RalroNix
             }
             catch (SystemException e)
             {
-                string.Concat("SetVMFocus Failed", e.GetType(), e.ToString());
+                Console.WriteLine(string.Concat("SetVMFocus Failed", e.GetType(), e.ToString()));
             }
         }
 

@@ -17,9 +17,27 @@ namespace RalroNix
         public void Stop(long bytes)
         {
             // Each Stop adds bytes, so the total and the elapsed time both build up over repeated
-            // Start and Stop cycles until Reset. Reset does not clear m_bytes.
+            // Start and Stop cycles until Reset or Restart, which clear both.
             this.Stop();
             this.m_bytes += bytes;
+        }
+
+        /// <summary>
+        /// Stop timing and clear the elapsed time and the byte count
+        /// </summary>
+        public new void Reset()
+        {
+            base.Reset();
+            this.m_bytes = 0;
+        }
+
+        /// <summary>
+        /// Clear the elapsed time and the byte count and start timing
+        /// </summary>
+        public new void Restart()
+        {
+            base.Restart();
+            this.m_bytes = 0;
         }
 
         /// <summary>
