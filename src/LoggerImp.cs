@@ -236,12 +236,9 @@ namespace RalroNix
 
         public static bool IsLinux()
         {
-            int p = (int)Environment.OSVersion.Platform;
-            // 4 and 6 are PlatformID.Unix and PlatformID.MacOSX, and 128 is the value older Mono
-            // runtimes report for Unix. All three use libvslib.so.
-            // Using numbers lets the check compile against frameworks whose enum lacks some of
-            // these names.
-            return (p == 4) || (p == 6) || (p == 128);
+            PlatformID p = Environment.OSVersion.Platform;
+            // 128 is the value older Mono runtimes report for Unix. All three use libvslib.so.
+            return (p == PlatformID.Unix) || (p == PlatformID.MacOSX) || ((int)p == 128);
         }
 
         /// <summary>
