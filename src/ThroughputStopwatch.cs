@@ -8,7 +8,7 @@ namespace RalroNix
     public class ThroughputStopwatch : Stopwatch
     {
         private long m_bytes = 0;
-        const int c_BytesPerMBps = 1024 * 1024;
+        const int c_BytesPerMB = 1024 * 1024;
 
         /// <summary>
         /// Add to the ongoing byte count and stop timing
@@ -54,7 +54,7 @@ namespace RalroNix
 
             // The rate is in MiB per second. For example, 10485760 bytes over 2 seconds gives
             // 5242880 bytes per second, divided by 1048576, which is 5.0.
-            return (m_bytes / this.Elapsed.TotalSeconds) / c_BytesPerMBps;
+            return (m_bytes / this.Elapsed.TotalSeconds) / c_BytesPerMB;
         }
     }
 }
