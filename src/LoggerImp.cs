@@ -237,7 +237,7 @@ namespace RalroNix
         public static bool IsLinux()
         {
             PlatformID p = Environment.OSVersion.Platform;
-            // 128 is the value older Mono runtimes report for Unix. All three use libvslib.so.
+            // Unix, MacOSX and 128, the value older Mono runtimes report for Unix, use libvslib.so.
             return (p == PlatformID.Unix) || (p == PlatformID.MacOSX) || ((int)p == 128);
         }
 
